@@ -465,6 +465,7 @@ namespace UserApplication
             // 
             resources.ApplyResources(textBox2, "textBox2");
             textBox2.Name = "textBox2";
+            textBox2.Leave += textBox2_Leave;
             // 
             // textBox4
             // 
@@ -481,6 +482,7 @@ namespace UserApplication
             // 
             resources.ApplyResources(textBox3, "textBox3");
             textBox3.Name = "textBox3";
+            textBox3.Leave += textBox3_Leave;
             // 
             // label11
             // 
