@@ -27,7 +27,7 @@ namespace UserApplication
         public MainForm()
         {
             Text = StartupForm.isChinese ? "步进电机驱动器配置" : "Stepper Motor Driver Settings";
-            ClientSize = new Size(1200, 520);
+            ClientSize = new Size(1240, 560);
             StartPosition = FormStartPosition.CenterScreen;
 
             label3 = new Label { AutoSize = true };

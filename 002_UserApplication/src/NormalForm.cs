@@ -54,7 +54,7 @@ namespace UserApplication
                 {
                     DataPropertyName = property.Name,
                     HeaderText = spacer ? "" : property.Name,
-                    Width = spacer ? 8 : property.Name == "Name" ? 130 : 70
+                    Width = spacer ? 8 : property.Name == "Name" ? 130 : property.Name == "Total" ? 90 : 60
                 });
             }
             dataGridView1.DataSource = SerialTool.configList;
