@@ -148,8 +148,8 @@ namespace Tests
             var rows = SerialTool.configList;
             Assert.Equal(new[] { "0x03345678", "0x03", "0xAABBCC0F", "0x0F", $"0x{0xABC00000 | (uint)Utils.GetVACTUAL(60):X8}", "200" },
                 new[] { rows[14].Total, rows[14].Highh, rows[7].Total, rows[7].Lowl, rows[10].Total, CommonEntity.Instance.SPD_R_MIN });
-            Assert.Equal(new[] { Color.Yellow, Color.Yellow, Color.Empty },
-                Ui.On(page, () => new[] { (14, 6), (7, 12), (14, 12) }.Select(cell => NormalForm.dataGridView1.Rows[cell.Item1].Cells[cell.Item2].Style.BackColor).ToArray()));
+            Assert.Equal(new[] { Color.Yellow, Color.Yellow, Color.Yellow, Color.Empty },
+                Ui.On(page, () => new[] { (14, 6), (7, 12), (10, 4), (14, 12) }.Select(cell => NormalForm.dataGridView1.Rows[cell.Item1].Cells[cell.Item2].Style.BackColor).ToArray()));
 
             Ui.On(page, () => ResistanceCommonForm.textBox2.Text = "20");
             page.BeginInvoke(new Action(() => Ui.Leave(ResistanceCommonForm.textBox2)));

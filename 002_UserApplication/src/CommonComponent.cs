@@ -315,6 +315,8 @@ namespace UserApplication
                 SerialTool.configList[10].Highl = $"0x{byte2v:X2}";
                 SerialTool.configList[10].Highh = $"0x{byte3v:X2}";
                 SerialTool.configList[10].Total = $"0x{newTotal:X8}";
+                // No page hands its NormalForm here; the table is reached through the type.
+                new NormalForm().RowLoadData(10, 4);
             }
             catch (Exception ex)
             {
