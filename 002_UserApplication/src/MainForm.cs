@@ -150,7 +150,7 @@ namespace UserApplication
             SendItem(0x50, entity.SPD_R_MIN, asStored);
             SendItem(0x51, entity.SPD_R_MAX, asStored);
 
-            SerialTool.SendMessage(new byte[] { 0xEE, StartupForm.DeviceId, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            Send(0xEE, 0x00, 0);
         }
 
         private static void SendItem(byte item, string value, Func<string, int> scale)
