@@ -121,6 +121,7 @@ namespace Tests
         public void PageEditsCheckStoreAndMarkTheTable()
         {
             SetEntity();
+            StartupForm.isChinese = true;
             Ui.Run(() => new NormalForm()).Wait();
             SerialTool.configList[14].Total = "0x12345678";
             SerialTool.configList[7].Total = "0xAABBCCDD";
@@ -129,21 +130,24 @@ namespace Tests
             {
                 var table = new NormalForm();
                 table.Show();
-                Application.Run(new ResistanceCommonForm());
+                var shown = new ResistanceCommonForm();
+                new ResistanceCommonForm();
+                Application.Run(shown);
                 table.Close();
             });
             var page = Ui.Find<ResistanceCommonForm>();
-            Ui.WaitFor(() => Ui.On(page, () => ResistanceCommonForm.comboBox2.Items.Count > 0 ? "" : null));
+            Ui.WaitFor(() => Ui.On(page, () => page.comboBox2.Items.Count > 0 ? "" : null));
+            Assert.Equal("100", Ui.On(page, () => page.textBox2.Text));
             Ui.On(page, () =>
             {
-                ResistanceCommonForm.comboBox1.SelectedIndex = 3;
-                Ui.Leave(ResistanceCommonForm.comboBox1);
-                ResistanceCommonForm.comboBox2.SelectedIndex = 15;
-                Ui.Leave(ResistanceCommonForm.comboBox2);
-                ResistanceCommonForm.textBox8.Text = "60";
-                Ui.Leave(ResistanceCommonForm.textBox8);
-                ResistanceCommonForm.textBox2.Text = "200";
-                Ui.Leave(ResistanceCommonForm.textBox2);
+                page.comboBox1.SelectedIndex = 3;
+                Ui.Leave(page.comboBox1);
+                page.comboBox2.SelectedIndex = 15;
+                Ui.Leave(page.comboBox2);
+                page.textBox8.Text = "60";
+                Ui.Leave(page.textBox8);
+                page.textBox2.Text = "200";
+                Ui.Leave(page.textBox2);
             });
             var rows = SerialTool.configList;
             Assert.Equal(new[] { "0x03345678", "0x03", "0xAABBCC0F", "0x0F", $"0x{0xABC00000 | (uint)Utils.GetVACTUAL(60):X8}", "200" },
@@ -151,12 +155,27 @@ namespace Tests
             Assert.Equal(new[] { Color.Yellow, Color.Yellow, Color.Yellow, Color.Empty },
                 Ui.On(page, () => new[] { (14, 6), (7, 12), (10, 4), (14, 12) }.Select(cell => NormalForm.dataGridView1.Rows[cell.Item1].Cells[cell.Item2].Style.BackColor).ToArray()));
 
-            Ui.On(page, () => ResistanceCommonForm.textBox2.Text = "20");
-            page.BeginInvoke(new Action(() => Ui.Leave(ResistanceCommonForm.textBox2)));
+            Ui.On(page, () => page.textBox2.Text = "20");
+            page.BeginInvoke(new Action(() => Ui.Leave(page.textBox2)));
             Assert.Equal("SPD_R_MIN Input data out of range.", Ui.AnswerBox());
             Assert.Equal("200", CommonEntity.Instance.SPD_R_MIN);
+            // Each Leave handler runs once: a second run would store the reset box.
+            Ui.On(page, () => page.textBox4.Text = "400");
+            page.BeginInvoke(new Action(() => Ui.Leave(page.textBox4)));
+            Assert.Equal("最小速度不能大于最大速度", Ui.AnswerBox());
             Ui.On(page, page.Close);
             Assert.True(ui.Wait(10000));
+            Assert.Equal("60", CommonEntity.Instance.MIN_SPD);
+
+            // So also after the step page is refreshed.
+            ui = Ui.Run(() => Application.Run(new StepCommonForm()));
+            var step = Ui.Find<StepCommonForm>();
+            Ui.On(step, () => { step.RefreshCurrentActiveForm(); step.textBox1.Text = "3"; });
+            step.BeginInvoke(new Action(() => Ui.Leave(step.textBox1)));
+            Assert.Equal("STANDBY_CURRENT  data range is incorrect. The range should be 0.00-2.00", Ui.AnswerBox());
+            Ui.On(step, step.Close);
+            Assert.True(ui.Wait(10000));
+            Assert.Equal("450", CommonEntity.Instance.PWM_VAL);
         }
 
         [Fact]
@@ -165,12 +184,13 @@ namespace Tests
             using (var device = new Device("--type 3 --brush 1"))
             {
                 var (ui, main, page) = Connect("zh-CN", "VoltageCommonForm");
+                var voltage = (VoltageCommonForm)page;
                 Ui.On(main, () =>
                 {
-                    VoltageCommonForm.textBox2.Text = "2";
-                    Ui.Leave(VoltageCommonForm.textBox2);
-                    VoltageCommonForm.comboBox1.SelectedIndex = 5;
-                    Ui.Leave(VoltageCommonForm.comboBox1);
+                    voltage.textBox2.Text = "2";
+                    Ui.Leave(voltage.textBox2);
+                    voltage.comboBox1.SelectedIndex = 5;
+                    Ui.Leave(voltage.comboBox1);
                 });
                 var save = (Button)Ui.On(main, () => main.Controls.Find("saveButton", true)[0]);
                 main.BeginInvoke(new Action(save.PerformClick));

@@ -27,20 +27,16 @@ namespace UserApplication
         private Label label5;
         private Label label6;
         private TextBox textBox1;
-        /// <summary>
-        /// These static fields are shared by all instances. InitializeComponent reassigns them, so
-        /// they point at the controls of the form built most recently.
-        /// </summary>
-        public static TextBox textBox2;
-        public static TextBox textBox4;
-        public static ComboBox comboBox1;
-        public static TextBox textBox3;
-        public static TextBox textBox6;
-        public static ComboBox comboBox2;
+        public TextBox textBox2;
+        public TextBox textBox4;
+        public ComboBox comboBox1;
+        public TextBox textBox3;
+        public TextBox textBox6;
+        public ComboBox comboBox2;
         private Label label11;
         private Label label8;
         private TextBox textBox5;
-        public static TextBox textBox8;
+        public TextBox textBox8;
         private TextBox textBox7;
         private Label label2;
         private MyButtonCheck myButtonCheck1;
@@ -240,9 +236,8 @@ namespace UserApplication
                 }
             );
 
-            // 初始化完成后才启用失焦事件
+            // 初始化完成后才启用失焦事件（失焦事件已在构造时绑定一次）
             isFormLoaded = true;
-            DataInit();
         }
 
         /// <summary>

@@ -1,10 +1,6 @@
 using System.Windows.Forms;
 
 namespace UserApplication{
-    /// <summary>
-    /// The text boxes and combo boxes are static, so the most recently created instance owns them,
-    /// and other code reaches them through the type.
-    /// </summary>
     public class StepCommonForm : Form
     {
         NormalForm _normalForm;
@@ -19,10 +15,10 @@ namespace UserApplication{
         private Label label3;
         private Label label6;
         private MyButtonCheck myButtonCheck2;
-        public static TextBox textBox1;
-        public static TextBox textBox2;
-        public static ComboBox comboBox2;
-        public static ComboBox comboBox1;
+        public TextBox textBox1;
+        public TextBox textBox2;
+        public ComboBox comboBox2;
+        public ComboBox comboBox1;
         private System.ComponentModel.IContainer components = null;
 
         public StepCommonForm()
@@ -115,11 +111,10 @@ namespace UserApplication{
                                     {
                                         CommonEntity.Instance.STANDBY_CURRENT = idx.ToString();
                                     });
-            // Set only after all four controls are filled, so filling them cannot trigger the
-            // Leave handling.
+            // The Leave handlers are added on the first call only. The flag is set only after all
+            // four controls are filled, so filling them cannot trigger the Leave handling.
+            if (!isFormLoaded) DataInit();
             isFormLoaded = true;
-
-            DataInit();
         }
 
 

@@ -249,16 +249,16 @@ namespace UserApplication
         private Label label1;
         private Label label13;
 
-        public static ComboBox comboBox1;
-        public static TextBox textBox2;
-        public static ComboBox comboBox2;
-        public static TextBox textBox3;
-        public static TextBox textBox4;
-        public static TextBox textBox5;
-        public static TextBox textBox6;
-        public static TextBox textBox7;
-        public static TextBox textBox8;
-        public static TextBox textBox9;
+        public ComboBox comboBox1;
+        public TextBox textBox2;
+        public ComboBox comboBox2;
+        public TextBox textBox3;
+        public TextBox textBox4;
+        public TextBox textBox5;
+        public TextBox textBox6;
+        public TextBox textBox7;
+        public TextBox textBox8;
+        public TextBox textBox9;
         private Label label12;
     }
 }

@@ -9,11 +9,6 @@ namespace UserApplication
     {
         private readonly NormalForm _normalForm;
         private bool isFormLoaded = false;
-        /// <summary>
-        /// textBox2 to textBox9 and both combo boxes are static fields, so building another
-        /// instance reassigns them, and code in every instance then works on the controls of the
-        /// most recently built one.
-        /// </summary>
         public VoltageCommonForm()
         {
             // InitializeComponent sets AutoScaleMode to Font. The Dpi assignment that follows
@@ -31,8 +26,7 @@ namespace UserApplication
         }
 
         /// <summary>
-        /// Every call also runs DataInit, which adds another Leave handler to each control, so
-        /// calling this twice makes each handler run twice.
+        /// The first call also runs DataInit, which adds the Leave handlers once.
         /// </summary>
         public void RefreshCurrentActiveForm()
         {
@@ -215,9 +209,8 @@ namespace UserApplication
             );
 
             // The Leave handlers added in DataInit return early until this flag is set.
+            if (!isFormLoaded) DataInit();
             isFormLoaded = true;
-
-            DataInit();
         }
 
         public void DataInit()
