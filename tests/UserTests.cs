@@ -318,13 +318,33 @@ namespace Tests
                 CommonComponent.MinSpeedLeave(min, EventArgs.Empty, box => "0");
                 CommonComponent.MaxSpeedLeave(max, EventArgs.Empty);
                 CommonComponent.AccelerationLeave(acceleration, EventArgs.Empty);
+                // Decimals pass the key filter but are no whole speeds or times.
+                acceleration.Text = "1.5";
+                CommonComponent.AccelerationLeave(acceleration, EventArgs.Empty);
+                voltage = new VoltageCommonForm();
+                voltage.textBox5.Text = "2.5";
+                Ui.Leave(voltage.textBox5);
+                voltage.textBox6.Text = "3.5";
+                Ui.Leave(voltage.textBox6);
             });
             Assert.Equal("最小速度不能大于最大速度", Ui.AnswerBox());
             Assert.Equal("最大速度不能小于最小速度", Ui.AnswerBox());
             Assert.Equal("加速时间不能为空或0", Ui.AnswerBox());
+            Assert.Equal("加速度必须是整数", Ui.AnswerBox());
+            Assert.Equal("最大速度必须是整数", Ui.AnswerBox());
+            Assert.Equal("最大速度必须是整数", Ui.AnswerBox());
             Assert.True(ui.Wait(10000));
-            Assert.Equal(new[] { "0", "0", "", "60", "300", "100" },
-                new[] { min.Text, max.Text, acceleration.Text, CommonEntity.Instance.MIN_SPD, CommonEntity.Instance.MAX_SPD, CommonEntity.Instance.acceleration });
+            Assert.Equal(new[] { "0", "0", "", "0", "0", "60", "300", "100", "300", "300" },
+                new[] { min.Text, max.Text, acceleration.Text, voltage.textBox5.Text, voltage.textBox6.Text, CommonEntity.Instance.MIN_SPD, CommonEntity.Instance.MAX_SPD,
+                    CommonEntity.Instance.acceleration, CommonEntity.Instance.LOW_GEAR_MAX_SPD, CommonEntity.Instance.HIGH_GEAR_MAX_SPD });
+
+            // Either speed may be set first: an unset other bound does not stop it.
+            CommonEntity.Instance.MAX_SPD = "";
+            Ui.Run(() => CommonComponent.MinSpeedLeave(new TextBox { Text = "50" }, EventArgs.Empty, box => "0")).Wait();
+            Assert.Equal("50", CommonEntity.Instance.MIN_SPD);
+            CommonEntity.Instance.MIN_SPD = "";
+            Ui.Run(() => CommonComponent.MaxSpeedLeave(new TextBox { Text = "250" }, EventArgs.Empty)).Wait();
+            Assert.Equal("250", CommonEntity.Instance.MAX_SPD);
         }
 
         [Fact]

@@ -340,9 +340,14 @@ namespace UserApplication
                 rtb.Text = string.Empty;
                 return;
             }
-            int a = int.Parse(rtb.Text);
-            // MAX_SPD starts empty, so int.Parse throws here when max speed has never been set.
-            int b = int.Parse(CommonEntity.Instance.MAX_SPD);
+            if (!int.TryParse(rtb.Text, out int a))
+            {
+                MessageBox.Show(StartupForm.isChinese ? "最小速度必须是整数" : "The minimum speed must be an integer.");
+                rtb.Text = onErrorSetValue(rtb);
+                return;
+            }
+            // MAX_SPD starts empty; until it is set, 10000 bounds the minimum, as on the pages.
+            int b = int.TryParse(CommonEntity.Instance.MAX_SPD, out int max) ? max : 10000;
             if (a < 0)
             {
                 if (StartupForm.isChinese)
@@ -389,10 +394,15 @@ namespace UserApplication
             }
             else
             {
-                a = int.Parse(rtb.Text);
+                if (!int.TryParse(rtb.Text, out a))
+                {
+                    MessageBox.Show(StartupForm.isChinese ? "最大速度必须是整数" : "The maximum speed must be an integer.");
+                    rtb.Text = "0";
+                    return;
+                }
 
-                // MIN_SPD starts empty, so entering a maximum before any minimum throws here.
-                int b = int.Parse(CommonEntity.Instance.MIN_SPD);
+                // MIN_SPD starts empty; until it is set, it counts as 0, as on the pages.
+                int b = int.TryParse(CommonEntity.Instance.MIN_SPD, out int min) ? min : 0;
                 if (a < 0)
                 {
                     if (StartupForm.isChinese)
@@ -443,9 +453,13 @@ namespace UserApplication
             }
             else
             {
-                // Text containing a decimal point passes the key filter but makes int.Parse throw.
-                int int_value = int.Parse(rtb.Text);
-                if (int_value <= 0)
+                // Text containing a decimal point passes the key filter, so it is refused here.
+                if (!int.TryParse(rtb.Text, out int int_value))
+                {
+                    MessageBox.Show(StartupForm.isChinese ? "加速度必须是整数" : "Acceleration must be an integer.");
+                    rtb.Text = "";
+                }
+                else if (int_value <= 0)
                 {
                     if (StartupForm.isChinese)
                         MessageBox.Show("加速度时间不能小于或等于0");
@@ -479,8 +493,12 @@ namespace UserApplication
             }
             else
             {
-                int int_value = int.Parse(rtb.Text);
-                if (int_value <= 0)
+                if (!int.TryParse(rtb.Text, out int int_value))
+                {
+                    MessageBox.Show(StartupForm.isChinese ? "减速度必须是整数" : "Deceleration must be an integer.");
+                    rtb.Text = "";
+                }
+                else if (int_value <= 0)
                 {
                     if (StartupForm.isChinese)
                         MessageBox.Show("减速度不能小于或等于0");

@@ -340,10 +340,14 @@ namespace UserApplication
             }
             else
             {
-                // int.Parse throws a FormatException for text that is not an integer, and also
-                // when MIN_SPD does not parse.
-                value = int.Parse(textBox5.Text);
-                int minSpeed = int.Parse(CommonEntity.Instance.MIN_SPD);
+                // Text that is not an integer is refused; a MIN_SPD that does not parse counts as 0.
+                if (!int.TryParse(textBox5.Text, out value))
+                {
+                    MessageBox.Show(StartupForm.isChinese ? "最大速度必须是整数" : "The maximum speed must be an integer.");
+                    textBox5.Text = "0";
+                    return;
+                }
+                int minSpeed = int.TryParse(CommonEntity.Instance.MIN_SPD, out int min) ? min : 0;
 
                 if (value < 0)
                 {
@@ -386,8 +390,13 @@ namespace UserApplication
             }
             else
             {
-                value = int.Parse(textBox6.Text);
-                int minSpeed = int.Parse(CommonEntity.Instance.MIN_SPD);
+                if (!int.TryParse(textBox6.Text, out value))
+                {
+                    MessageBox.Show(StartupForm.isChinese ? "最大速度必须是整数" : "The maximum speed must be an integer.");
+                    textBox6.Text = "0";
+                    return;
+                }
+                int minSpeed = int.TryParse(CommonEntity.Instance.MIN_SPD, out int min) ? min : 0;
 
                 if (value < 0)
                 {
