@@ -162,13 +162,17 @@ namespace Tests
             PortName = Marshal.PtrToStringAnsi(ptsname(master));
         }
 
-        /// <summary>Sends a device frame: 8 bytes with their CRC, then two zero bytes.</summary>
-        public void Send(params byte[] frame)
+        /// <summary>A device frame: 8 bytes with their CRC, then two zero bytes.</summary>
+        public static byte[] Frame(params byte[] frame)
         {
             var data = frame.Concat(new byte[10 - frame.Length]).ToArray();
             if (frame.Length < 8) data[7] = UserApplication.SerialTool.CalculateCRC(data);
-            write(master, data, (IntPtr)data.Length);
+            return data;
         }
+
+        public void Send(params byte[] frame) => Write(Frame(frame));
+
+        public void Write(byte[] data) => write(master, data, (IntPtr)data.Length);
 
         /// <summary>Reads the host's 8-byte frames until one starts with last.</summary>
         public List<byte[]> ReadUntil(byte last)

@@ -113,6 +113,17 @@ namespace Tests
                 Assert.Equal("Data crc check error", Ui.AnswerBox());
                 Assert.True(ui.Wait(10000));
                 Assert.Equal("5000", CommonEntity.Instance.SPD_R_MAX);
+
+                // A read that ends inside a frame applies the whole frames and keeps the tail.
+                var frames = Pty.Frame(0xEC, 0x05, 0x51, 0, 0, 0, 0x07).Concat(Pty.Frame(0xEC, 0x05, 0x50, 0, 0, 0, 0x2A)).ToArray();
+                pty.Write(frames.Take(15).ToArray());
+                Ui.WaitFor(() => SerialTool.serialPort.BytesToRead == 15 ? "" : null);
+                Ui.Run(SerialTool.ReadMessage).Wait();
+                Assert.Equal("7", CommonEntity.Instance.SPD_R_MAX);
+                pty.Write(frames.Skip(15).ToArray());
+                Ui.WaitFor(() => SerialTool.serialPort.BytesToRead == 10 ? "" : null);
+                Ui.Run(SerialTool.ReadMessage).Wait();
+                Assert.Equal("42", CommonEntity.Instance.SPD_R_MIN);
                 SerialTool.SafeCloseSerialPort();
             }
         }

@@ -142,9 +142,9 @@ class SerialTool
 
         try
         {
-            // Reads only what is already buffered; a frame still in transit is split across two
-            // calls, and the leftover tail then trips the length check in SplitArrayEveryTenBytes.
-            int num = SerialTool.serialPort.BytesToRead;
+            // Reads only the whole frames already buffered; the tail of a frame still in transit
+            // stays buffered for the next call.
+            int num = SerialTool.serialPort.BytesToRead / 10 * 10;
             byte[] array2 = new byte[num];
             SerialTool.serialPort.Read(array2, 0, num);
 
