@@ -266,7 +266,6 @@ namespace Tests
             Assert.Equal("保存成功", Ui.AnswerBox());
             Assert.Equal("设备类型不匹配,当前设备类型是：电阻型配置文件设备类型是：电压型", Ui.AnswerBox());
             Assert.Equal("保存配置信息失败,7", Ui.AnswerBox());
-            Assert.Equal("Failed to save the configuration information. Procedure:7", Ui.AnswerBox());
             Assert.True(ui.Wait(10000));
         }
 

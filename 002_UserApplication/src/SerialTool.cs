@@ -344,9 +344,6 @@ class SerialTool
                 else
                 {
                     MessageBox.Show("保存配置信息失败," + message[3].ToString());
-                    // Thrown only to reach the catch below, which shows the message a second time,
-                    // so a save failure produces two dialogs.
-                    throw new InvalidOperationException("Failed to save the configuration information. Procedure:" + message[3].ToString());
                 }
             }
 
