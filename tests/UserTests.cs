@@ -83,6 +83,16 @@ namespace Tests
                 Assert.Equal("Min voltage (V, 0-3)", Texts(page, "label3")[0]);
                 Close(ui, main);
             }
+            Ui.Run(() =>
+            {
+                var menu = new MenuStrip { Name = "menu" };
+                var file = new ToolStripMenuItem { Name = "file" };
+                file.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripMenuItem { Name = "open" }, new ToolStripSeparator() });
+                menu.Items.AddRange(new ToolStripItem[] { file, new ToolStripSeparator() });
+                var form = new Form();
+                form.Controls.Add(menu);
+                serialPortUpperComputer.LanguageHelper.SetLang(false, form, typeof(StartupForm));
+            }).Wait();
         }
 
         [Fact]

@@ -77,9 +77,8 @@ namespace serialPortUpperComputer
                 var menuStrip = (MenuStrip)control;
                 if (menuStrip.Items.Count > 0)
                 {
-                    // Every top-level item is cast to ToolStripMenuItem, so a separator or other
-                    // item type at this level throws InvalidCastException.
-                    foreach (ToolStripMenuItem toolStripItem in menuStrip.Items)
+                    // Only menu items are walked; separators and other item types are skipped.
+                    foreach (ToolStripMenuItem toolStripItem in menuStrip.Items.OfType<ToolStripMenuItem>())
                     {
                         AppLang(toolStripItem, resources);
                     }
@@ -102,9 +101,8 @@ namespace serialPortUpperComputer
                 ToolStripMenuItem itemsub = item;
                 if (itemsub.DropDownItems.Count > 0)
                 {
-                    // Sub-items go through the same cast, so a separator in a drop-down throws
-                    // while the menu is being localized.
-                    foreach (ToolStripMenuItem toolStripItem in itemsub.DropDownItems)
+                    // Sub-items are walked the same way, so a separator in a drop-down is skipped.
+                    foreach (ToolStripMenuItem toolStripItem in itemsub.DropDownItems.OfType<ToolStripMenuItem>())
                     {
                         AppLang(toolStripItem, resources);
                     }
