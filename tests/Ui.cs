@@ -98,6 +98,18 @@ namespace Tests
         public static void Leave(Control control) =>
             typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
 
+        [DllImport("libc")] static extern IntPtr readlink(string path, byte[] buffer, IntPtr size);
+
+        static string Link(string path)
+        {
+            var buffer = new byte[256];
+            return Encoding.ASCII.GetString(buffer, 0, Math.Max(0, (int)readlink(path, buffer, (IntPtr)buffer.Length)));
+        }
+
+        /// <summary>How many files this process holds open on the device that path links to.</summary>
+        public static int OpenCount(string path) =>
+            Directory.GetFiles("/proc/self/fd").Count(fd => Link(fd) == Link(path));
+
         public static string Root
         {
             get

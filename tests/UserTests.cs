@@ -69,6 +69,7 @@ namespace Tests
                 var ui = Ui.RunMain(Program);
                 Assert.Equal("未找到有效设备，请检查连接！", Ui.AnswerBox());
                 Assert.True(ui.Wait(10000));
+                Assert.Equal(0, Ui.OpenCount("/dev/ttyUSB0"));
             }
         }
 
@@ -329,7 +330,9 @@ namespace Tests
         {
             SetEntity();
             StartupForm.isChinese = true;
+            CommonEntity.Instance.LOW_GEAR_MAX_SPD = CommonEntity.Instance.HIGH_GEAR_MAX_SPD = "300";
             TextBox min = null, max = null, acceleration = null;
+            VoltageCommonForm voltage = null;
             var ui = Ui.Run(() =>
             {
                 min = new TextBox { Text = "400" };

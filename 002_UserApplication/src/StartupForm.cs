@@ -48,6 +48,7 @@ namespace UserApplication
             };
             label.Location = new Point((this.ClientSize.Width - label.Width) / 2, (this.ClientSize.Height - label.Height) / 2);
             Controls.Add(label);
+            Controls.Add(progressBar);
         }
 
         private async Task StartPortScanAsync()
@@ -59,6 +60,9 @@ namespace UserApplication
             // With no ports there is nothing to probe, so the app quits before scanning.
             if (portNames.Length == 0)
             {
+                // The constructor gets here before Application.Run; Exit ends the loop only once
+                // it runs.
+                await Task.Yield();
                 MessageBox.Show("未检测到任何串口设备！");
                 Application.Exit();
                 return;
@@ -135,9 +139,9 @@ namespace UserApplication
                     byte[] readBuffer = Array.Empty<byte>();
                     for (var i = 0; i < ports.Length; i++)
                     {
+                        SerialPort serial = new();
                         try
                         {
-                            SerialPort serial = new();
                             SerialTool.SerialPortConfig(serial);
                             serial.PortName = ports[i];
                             if (!serial.IsOpen)
@@ -152,9 +156,9 @@ namespace UserApplication
                             int bytesToRead = serial.BytesToRead;
                             readBuffer = new byte[bytesToRead];
                             serial.Read(readBuffer, 0, bytesToRead);
-                            // A reply counts only if it is non-empty and starts with 0xF6, the
-                            // same first byte as the probe.
-                            if (readBuffer.Length != 0 && isConnect == false && readBuffer[0] == 0xF6)
+                            // A reply counts only if it holds the type and state bytes and starts
+                            // with 0xF6, the same first byte as the probe.
+                            if (readBuffer.Length >= 3 && isConnect == false && readBuffer[0] == 0xF6)
                             {
                                 SerialTool.serialPort = serial;
                                 if (!SerialTool.serialPort.IsOpen)//串口开启
@@ -162,10 +166,11 @@ namespace UserApplication
                                 isConnect = true;
                                 return readBuffer;
                             }
-
+                            serial.Close();
                         }
                         catch (Exception ex)
                         {
+                            serial.Close();
                             // A failure on one port is logged, and the loop moves on to the next
                             // port.
                             Console.WriteLine("Error in SendAndRead: " + ex.Message);
