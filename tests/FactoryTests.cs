@@ -122,8 +122,12 @@ namespace Tests
                 var ui = Ui.Run(() => Application.Run(new StartupForm()));
                 var main = Ui.Find<MainForm>();
                 Assert.Contains("/dev/ttyUSB0", Ui.On(main, () => main.Controls[0].Text));
+                // The shared port is open there, and the probe has let it go.
+                Assert.True(FactoryApplication.SerialTool.serialPort.IsOpen);
+                Assert.Equal(1, Ui.OpenCount("/dev/ttyUSB0"));
                 Ui.On(main, main.Close);
                 Assert.True(ui.Wait(10000));
+                FactoryApplication.SerialTool.serialPort.Close();
             }
         }
 
@@ -135,6 +139,7 @@ namespace Tests
                 var ui = Ui.Run(() => Application.Run(new StartupForm()));
                 Assert.Equal("未找到有效设备，请检查连接！", Ui.AnswerBox());
                 Assert.True(ui.Wait(10000));
+                Assert.Equal(0, Ui.OpenCount("/dev/ttyUSB0"));
             }
         }
     }

@@ -58,6 +58,7 @@ namespace FactoryApplication
             catch (Exception ex)
             {
                 Console.WriteLine($"Error with port {serialPort.PortName}: {ex.Message}");
+                throw;
             }
         }
 
@@ -73,7 +74,7 @@ namespace FactoryApplication
                 if (responseData[0] == 0XEF)
                 {
                     byte newCRC = CalculateCRC(responseData);
-                    _ = newCRC != responseData[7];
+                    if (newCRC != responseData[7]) return Array.Empty<byte>();
                 }
                 #endregion
 

@@ -73,6 +73,9 @@ namespace FactoryApplication
             // 检查端口数组是否为空
             if (ports.Length == 0)
             {
+                // The constructor gets here before Application.Run; Exit ends the loop only once
+                // it runs.
+                await Task.Yield();
                 System.Windows.Forms.MessageBox.Show("未检测到任何串口设备！");
                 System.Windows.Forms.Application.Exit();
                 return;
@@ -128,7 +131,7 @@ namespace FactoryApplication
                     for (int i = 0; i < ports.Length; i++)
                         try
                         {
-                            SerialPort serial = new SerialPort();
+                            using SerialPort serial = new SerialPort();
                             SerialTool.SerialPortConfig(serial);
                             serial.PortName = ports[i];
                             if (!serial.IsOpen) serial.Open();
@@ -137,13 +140,15 @@ namespace FactoryApplication
                             var bytesToRead = serial.BytesToRead;
                             readBuffer = new byte[bytesToRead];
                             serial.Read(readBuffer, 0, bytesToRead);
+                            // The probe lets the port go before the shared port opens it.
+                            serial.Close();
 
                             // A port counts only when the reply is exactly 11 bytes with 0xF6 at
                             // index 1; the isConnect check keeps the first matching port.
                             if (readBuffer.Length == 11 && !isConnect && readBuffer[1] == 0xF6)
                             {
                                 SerialTool.serialPort.PortName = ports[i];
-                                if (SerialTool.serialPort.IsOpen) SerialTool.serialPort.Open();
+                                if (!SerialTool.serialPort.IsOpen) SerialTool.serialPort.Open();
                                 isConnect = true;
                             }
                            }
