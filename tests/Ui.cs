@@ -107,8 +107,11 @@ namespace Tests
         }
 
         /// <summary>How many files this process holds open on the device that path links to.</summary>
-        public static int OpenCount(string path) =>
-            Directory.GetFiles("/proc/self/fd").Count(fd => Link(fd) == Link(path));
+        public static int OpenCount(string path)
+        {
+            var device = Link(path);
+            return Directory.GetFiles("/proc/self/fd").Count(fd => Link(fd) == device);
+        }
 
         public static string Root
         {
