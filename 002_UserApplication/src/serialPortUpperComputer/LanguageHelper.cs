@@ -18,11 +18,9 @@ namespace serialPortUpperComputer
             //cn，设置当前语言
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(lang);
 
-            Form form1 = null;
-            string str = "MainForm";
             // Loads the assembly and creates the form by type name, so the name must match a type
             // in that assembly, including its namespace, for an instance to come back.
-            form1 = (Form)System.Reflection.Assembly.Load("CameraTest").CreateInstance(str)!;
+            Form form1 = (Form)System.Reflection.Assembly.Load("CameraTest").CreateInstance("MainForm")!;
             if (form1 != null)
             {
                 // This manager is built without a form type, so it has no resources of its own to
@@ -98,11 +96,10 @@ namespace serialPortUpperComputer
             if (item != null)
             {
                 resources.ApplyResources(item, item.Name);
-                ToolStripMenuItem itemsub = item;
-                if (itemsub.DropDownItems.Count > 0)
+                if (item.DropDownItems.Count > 0)
                 {
                     // Sub-items are walked the same way, so a separator in a drop-down is skipped.
-                    foreach (ToolStripMenuItem toolStripItem in itemsub.DropDownItems.OfType<ToolStripMenuItem>())
+                    foreach (ToolStripMenuItem toolStripItem in item.DropDownItems.OfType<ToolStripMenuItem>())
                     {
                         AppLang(toolStripItem, resources);
                     }
