@@ -145,11 +145,11 @@ class SerialTool
             // Reads only the whole frames already buffered; the tail of a frame still in transit
             // stays buffered for the next call.
             int num = SerialTool.serialPort.BytesToRead / 10 * 10;
-            byte[] array2 = new byte[num];
-            SerialTool.serialPort.Read(array2, 0, num);
+            byte[] received = new byte[num];
+            SerialTool.serialPort.Read(received, 0, num);
 
             // 调用函数进行拆分
-            List<byte[]> messages = SplitArrayEveryTenBytes(array2);
+            List<byte[]> messages = SplitArrayEveryTenBytes(received);
 
             // 输出拆分后的结果
             for (int i = 0; i < messages.Count; i++)
@@ -166,7 +166,7 @@ class SerialTool
 
             // Any read of 8 or more bytes triggers this, including one that failed the CRC check
             // above.
-            if (array2.Length >= 8)
+            if (received.Length >= 8)
             {
                 //读取寄存器数据解析
                 NormalForm normalForm = new NormalForm();
@@ -238,18 +238,15 @@ class SerialTool
                         break;
                     case 0xF3:
                         intValue = message[3] << 24 | message[4] << 16 | message[5] << 8 | message[6];
-                        int MIN_SPD = Utils.GetRpm(intValue);
-                        CommonEntity.Instance.MIN_SPD = MIN_SPD.ToString();
+                        CommonEntity.Instance.MIN_SPD = Utils.GetRpm(intValue).ToString();
                         break;
                     case 0xF4:
                         intValue = message[3] << 24 | message[4] << 16 | message[5] << 8 | message[6];
-                        int MAX_SPD = Utils.GetRpm(intValue);
-                        CommonEntity.Instance.MAX_SPD = MAX_SPD.ToString();
+                        CommonEntity.Instance.MAX_SPD = Utils.GetRpm(intValue).ToString();
                         break;
                     case 0xF5:
                         intValue = message[3] << 24 | message[4] << 16 | message[5] << 8 | message[6];
-                        int SPEED_MODE = Utils.GetRpm(intValue);
-                        CommonEntity.Instance.SPEED_MODE = SPEED_MODE.ToString();
+                        CommonEntity.Instance.SPEED_MODE = Utils.GetRpm(intValue).ToString();
                         break;
                     case 0xF6:
                         intValue = message[5] << 8 | message[6];
@@ -290,13 +287,11 @@ class SerialTool
                         break;
                     case 0x32:
                         intValue = message[3] << 24 | message[4] << 16 | message[5] << 8 | message[6];
-                        int LOW_GEAR_MAX_SPD = Utils.GetRpm(intValue);
-                        CommonEntity.Instance.LOW_GEAR_MAX_SPD = LOW_GEAR_MAX_SPD.ToString();
+                        CommonEntity.Instance.LOW_GEAR_MAX_SPD = Utils.GetRpm(intValue).ToString();
                         break;
                     case 0x33:
                         intValue = message[3] << 24 | message[4] << 16 | message[5] << 8 | message[6];
-                        int HIGH_GEAR_MAX_SPD = Utils.GetRpm(intValue);
-                        CommonEntity.Instance.HIGH_GEAR_MAX_SPD = HIGH_GEAR_MAX_SPD.ToString();
+                        CommonEntity.Instance.HIGH_GEAR_MAX_SPD = Utils.GetRpm(intValue).ToString();
                         break;
                     //电压模式主动上报 结束
                     //电流模式主动上报 开始
@@ -408,7 +403,7 @@ class SerialTool
         return DeviceType;
     }
     private static readonly int HW_ADC_MAX_VALUE = 4096;
-    private static readonly float HW_ADC_REF = (float)3.0;
+    private static readonly float HW_ADC_REF = 3.0f;
 
     /// <summary>
     /// Input and output buffers are discarded before closing, so unread replies and unsent commands
