@@ -14,8 +14,7 @@ namespace UserApplication
             var subInt = GetSUBDIVISION(CommonEntity.Instance.SUBDIVISION);
 
             var res = num * 60d / 200 / 1.398101 / subInt;
-            var v = (int)Math.Round(res);
-            return v;
+            return (int)Math.Round(res);
         }
 
         /// <summary>
@@ -27,16 +26,14 @@ namespace UserApplication
 
             // This inverts GetRpm, so a round trip can drift by rounding.
             var res = num / 60d * 200 * 1.398101 * subInt;
-            var v = (int)Math.Round(res);
-            return v;
+            return (int)Math.Round(res);
         }
 
         public static int GetSUBDIVISION(string sub)
         {
             // An unparsable setting leaves val at 0, which gives 1 << 8 = 256.
             int.TryParse(sub, out var val);
-            var subInt = 1 << (8 - val);
-            return subInt;
+            return 1 << (8 - val);
         }
 
         public static int GetAcceleration(int accTime)
@@ -45,8 +42,7 @@ namespace UserApplication
             int.TryParse(CommonEntity.Instance.MIN_SPD, out var minInt);
             // Integer division truncates the result, and an accTime of zero throws
             // DivideByZeroException.
-            var res2 = (GetVACTUAL(maxInt) - GetVACTUAL(minInt)) / accTime;
-            return res2;
+            return (GetVACTUAL(maxInt) - GetVACTUAL(minInt)) / accTime;
         }
 
 
@@ -56,8 +52,7 @@ namespace UserApplication
             int.TryParse(CommonEntity.Instance.MIN_SPD, out var minInt);
             // This uses the same velocity span as GetAcceleration, so either value divides the
             // span to give the other.
-            var res2 = (GetVACTUAL(maxInt) - GetVACTUAL(minInt)) / acceleration;
-            return res2;
+            return (GetVACTUAL(maxInt) - GetVACTUAL(minInt)) / acceleration;
         }
     }
 }
