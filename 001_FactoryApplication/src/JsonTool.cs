@@ -20,8 +20,7 @@ namespace FactoryApplication
         public static long ConvertToTimeStamp(DateTime time)
         {
             var start = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var ret = (long)(time.AddHours(-8) - start).TotalMilliseconds;
-            return ret;
+            return (long)(time.AddHours(-8) - start).TotalMilliseconds;
         }
     }
 }
