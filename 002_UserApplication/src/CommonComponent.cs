@@ -202,7 +202,6 @@ namespace UserApplication
             CommonEntity.Instance.SUBDIVISION = index.ToString();
 
             //将index转换到 0x6c
-            byte lowh = byte.Parse((SerialTool.configList[14].Highh.Substring(2)), System.Globalization.NumberStyles.HexNumber);
             // Index 0 through 8 fits in the top byte of word 14. Note this is the raw index, not
             // the value from subs.
             byte newbyte = (byte)index;
@@ -216,12 +215,12 @@ namespace UserApplication
             // The stored Total must be "0x" followed by at most 8 hex digits. A value with bit 31
             // set parses to a negative int, and the mask below still keeps only the low 24 bits.
             int data = int.Parse((str.Substring(2)), System.Globalization.NumberStyles.HexNumber);
-            uint a = ((uint)(data & 0x00ffffff));
-            uint b = ((uint)newbyte) << 24;
+            uint lowBits = ((uint)(data & 0x00ffffff));
+            uint highByte = ((uint)newbyte) << 24;
             // Only bits 24 to 31 are replaced. For example, Total 0x12345678 with index 3 gives
             // 0x03345678.
-            uint c = a | b;
-            SerialTool.configList[14].Total = $"0x{c:X8}";
+            uint newTotal = lowBits | highByte;
+            SerialTool.configList[14].Total = $"0x{newTotal:X8}";
             dataChange = true;
 
             // Refreshes grid row 14 on the owning form. The second argument's meaning is defined
@@ -246,7 +245,7 @@ namespace UserApplication
             var index = Array.IndexOf(STANDBYCURRENTS, cmbSTANDBYCURRENTS.Text);
             //对实体类赋值
             CommonEntity.Instance.STANDBY_CURRENT = index.ToString();
-            //将index转换到 0x6c
+            //将index转换到 0x10
             int newbyte = index & 0xff;
             // Index 0 through 31 stands for 1/32 through 32/32, so "8/32" is written as 0x07.
             SerialTool.configList[7].Lowl = $"0x{newbyte:X2}";
@@ -299,11 +298,11 @@ namespace UserApplication
                     throw new ArgumentOutOfRangeException("speedModeVactual", "值必须是0~0xFFFFF之间的20位整数");
                 //计算
                 CommonEntity.Instance.SPEED_MODE = rtb.Text;
-                int total2 = int.Parse((SerialTool.configList[10].Total.Substring(2)), System.Globalization.NumberStyles.HexNumber);
+                int total = int.Parse((SerialTool.configList[10].Total.Substring(2)), System.Globalization.NumberStyles.HexNumber);
                 // Keeps bits 20 to 31 of word 10 and replaces bits 0 to 19. For example,
                 // 0xABC12345 with vs 0x00010 gives 0xABC00010.
-                uint value2Masked = (uint)(total2 & 0xfff00000);//取高12位
-                uint newTotal = value2Masked | (uint)vs;//与次低的20位相或，形成最后结果
+                uint highBits = (uint)(total & 0xfff00000);//取高12位
+                uint newTotal = highBits | (uint)vs;//与次低的20位相或，形成最后结果
                 // The four byte fields are rebuilt from newTotal, so they stay consistent with
                 // Total even for bytes that did not change.
                 byte byte0v = (byte)(newTotal & 0xFF);
@@ -340,15 +339,15 @@ namespace UserApplication
                 rtb.Text = string.Empty;
                 return;
             }
-            if (!int.TryParse(rtb.Text, out int a))
+            if (!int.TryParse(rtb.Text, out int minSpeed))
             {
                 MessageBox.Show(StartupForm.isChinese ? "最小速度必须是整数" : "The minimum speed must be an integer.");
                 rtb.Text = onErrorSetValue(rtb);
                 return;
             }
             // MAX_SPD starts empty; until it is set, 10000 bounds the minimum, as on the pages.
-            int b = int.TryParse(CommonEntity.Instance.MAX_SPD, out int max) ? max : 10000;
-            if (a < 0)
+            int maxSpeed = int.TryParse(CommonEntity.Instance.MAX_SPD, out int max) ? max : 10000;
+            if (minSpeed < 0)
             {
                 if (StartupForm.isChinese)
                     MessageBox.Show("最小速度不能小于0");
@@ -359,7 +358,7 @@ namespace UserApplication
                 // throws at this point.
                 rtb.Text = onErrorSetValue(rtb);
             }
-            else if (a > b)
+            else if (minSpeed > maxSpeed)
             {
                 if (StartupForm.isChinese)
                     MessageBox.Show("最小速度不能大于最大速度");
@@ -386,15 +385,15 @@ namespace UserApplication
         public static void MaxSpeedLeave(object sender, EventArgs e, Func<TextBox, string> onErrorSetValue = null)
         {
             if (sender is not TextBox rtb) return;
-            int a;
+            int maxSpeed;
             if (string.IsNullOrEmpty(rtb.Text))
             {
                 // An empty box is accepted silently and nothing is stored.
-                a = 0;
+                maxSpeed = 0;
             }
             else
             {
-                if (!int.TryParse(rtb.Text, out a))
+                if (!int.TryParse(rtb.Text, out maxSpeed))
                 {
                     MessageBox.Show(StartupForm.isChinese ? "最大速度必须是整数" : "The maximum speed must be an integer.");
                     rtb.Text = "0";
@@ -402,8 +401,8 @@ namespace UserApplication
                 }
 
                 // MIN_SPD starts empty; until it is set, it counts as 0, as on the pages.
-                int b = int.TryParse(CommonEntity.Instance.MIN_SPD, out int min) ? min : 0;
-                if (a < 0)
+                int minSpeed = int.TryParse(CommonEntity.Instance.MIN_SPD, out int min) ? min : 0;
+                if (maxSpeed < 0)
                 {
                     if (StartupForm.isChinese)
                         MessageBox.Show("最大速度不能小于0");
@@ -412,7 +411,7 @@ namespace UserApplication
 
                     rtb.Text = "0";
                 }
-                else if (b > a)
+                else if (minSpeed > maxSpeed)
                 {
                     if (StartupForm.isChinese)
                         MessageBox.Show("最大速度不能小于最小速度");
