@@ -75,13 +75,13 @@ namespace UserApplication
                 textBox1,
                 () =>
                 {
-                    if (int.TryParse(CommonEntity.Instance.PWM_VAL, out int vlcValue))
+                    if (int.TryParse(CommonEntity.Instance.PWM_VAL, out int pwmValue))
                     {
                         
                         // PWM_VAL is stored as an integer and shown as amps with two decimals. A
                         // stored 750 shows as "2.00" and 375 shows as "1.00", so the 0–2 A check
                         // matches stored values 0–750.
-                        return (vlcValue / 375f).ToString("F2");
+                        return (pwmValue / 375f).ToString("F2");
                     }
                     // A PWM_VAL that is not an integer is shown as 0.00.
                     return "0.00";
@@ -308,20 +308,20 @@ namespace UserApplication
             try
             {
                 // 尝试将输入值转换为整数类型
-                int minSpeed = int.Parse(textBox2.Text);
+                int spdRMin = int.Parse(textBox2.Text);
                 // Both boxes are parsed, so a non-integer in the maximum box also ends in the
                 // catch and stores nothing.
                 int spdRMax = int.Parse(textBox3.Text);
 
                 // 检查输入值是否在允许的范围内（50~10000）
-                if (minSpeed < 50 || minSpeed > 10000)
+                if (spdRMin < 50 || spdRMin > 10000)
                 {
                     // 弹出警告提示用户输入超出范围
                     MessageBox.Show("SPD_R_MIN Input data out of range.");
                     return;
                 }
                 // Equal minimum and maximum are accepted.
-                if (minSpeed > spdRMax)
+                if (spdRMin > spdRMax)
                 {
                     // 弹出警告提示最小值大于最大值
                     MessageBox.Show("The value of SPD_R_MIN is greater than that of SPD_R_MAX.");
@@ -330,7 +330,7 @@ namespace UserApplication
                     return;
                 }
                 // 将有效输入值存储到公共实体类的最小电阻属性中
-                CommonEntity.Instance.SPD_R_MIN = minSpeed.ToString();
+                CommonEntity.Instance.SPD_R_MIN = spdRMin.ToString();
             }
             catch (Exception ex)
             {
