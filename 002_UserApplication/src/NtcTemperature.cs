@@ -9,43 +9,43 @@ namespace UserApplication
         /// Keyed by temperature text in 5-degree steps; each value equals the ADCS entry for that
         /// temperature.
         /// </summary>
-        Dictionary<string, int> ageMap = new Dictionary<string, int>();
+        Dictionary<string, int> adcByTemperature = new Dictionary<string, int>();
         public NtcTemperature()
         {
-            ageMap.Add("-40", 5438);
-            ageMap.Add("-35", 5106);
-            ageMap.Add("-30", 4739);
-            ageMap.Add("-25", 4347);
-            ageMap.Add("-20", 3942);
-            ageMap.Add("-15", 3536);
-            ageMap.Add("-10", 3139);
-            ageMap.Add("-5", 2761);
-            ageMap.Add("0", 2409);
-            ageMap.Add("5", 2090);
-            ageMap.Add("10", 1804);
-            ageMap.Add("15", 1551);
-            ageMap.Add("20", 1330);
-            ageMap.Add("25", 1139);
-            ageMap.Add("30", 975);
-            ageMap.Add("35", 834);
-            ageMap.Add("40", 714);
-            ageMap.Add("45", 612);
-            ageMap.Add("50", 525);
-            ageMap.Add("55", 452);
-            ageMap.Add("60", 389);
-            ageMap.Add("65", 336);
-            ageMap.Add("70", 292);
-            ageMap.Add("75", 254);
-            ageMap.Add("80", 221);
-            ageMap.Add("85", 193);
-            ageMap.Add("90", 169);
-            ageMap.Add("95", 149);
-            ageMap.Add("100", 131);
-            ageMap.Add("105", 115);
-            ageMap.Add("110", 102);
-            ageMap.Add("115", 91);
-            ageMap.Add("120", 81);
-            ageMap.Add("125", 72);
+            adcByTemperature.Add("-40", 5438);
+            adcByTemperature.Add("-35", 5106);
+            adcByTemperature.Add("-30", 4739);
+            adcByTemperature.Add("-25", 4347);
+            adcByTemperature.Add("-20", 3942);
+            adcByTemperature.Add("-15", 3536);
+            adcByTemperature.Add("-10", 3139);
+            adcByTemperature.Add("-5", 2761);
+            adcByTemperature.Add("0", 2409);
+            adcByTemperature.Add("5", 2090);
+            adcByTemperature.Add("10", 1804);
+            adcByTemperature.Add("15", 1551);
+            adcByTemperature.Add("20", 1330);
+            adcByTemperature.Add("25", 1139);
+            adcByTemperature.Add("30", 975);
+            adcByTemperature.Add("35", 834);
+            adcByTemperature.Add("40", 714);
+            adcByTemperature.Add("45", 612);
+            adcByTemperature.Add("50", 525);
+            adcByTemperature.Add("55", 452);
+            adcByTemperature.Add("60", 389);
+            adcByTemperature.Add("65", 336);
+            adcByTemperature.Add("70", 292);
+            adcByTemperature.Add("75", 254);
+            adcByTemperature.Add("80", 221);
+            adcByTemperature.Add("85", 193);
+            adcByTemperature.Add("90", 169);
+            adcByTemperature.Add("95", 149);
+            adcByTemperature.Add("100", 131);
+            adcByTemperature.Add("105", 115);
+            adcByTemperature.Add("110", 102);
+            adcByTemperature.Add("115", 91);
+            adcByTemperature.Add("120", 81);
+            adcByTemperature.Add("125", 72);
 
         }
 
