@@ -5,8 +5,8 @@ namespace UserApplication
     /// <summary>
     /// The register table: one row per register in SerialTool.configList, one column per Config
     /// property in order, so column 6 is Highh and 12 is Lowl; the EmptyN columns are blank
-    /// spacers. The grid is static, like the pages' controls: the NormalForm that is shown owns
-    /// it, and the ones each page and each read create mark and clear its cells through the type.
+    /// spacers. The grid is static: the NormalForm that is shown owns it, and the ones each page
+    /// and each read create mark and clear its cells through the type.
     /// </summary>
     public class NormalForm : Form
     {
