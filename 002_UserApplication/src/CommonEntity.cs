@@ -1,12 +1,12 @@
 namespace UserApplication
 {
     //单例类
+    /// <summary>
+    /// Process-wide store of the current settings, all kept as strings except the rotation
+    /// byte.
+    /// </summary>
     internal class CommonEntity
     {
-        /// <summary>
-        /// Process-wide store of the current settings, all kept as strings except the rotation
-        /// byte.
-        /// </summary>
         private string _constantSpeed = string.Empty;
 
         private string _pwmVal = string.Empty;
@@ -32,15 +32,15 @@ namespace UserApplication
         private string _maxpwmduty = string.Empty;
         //常量速度模式
         private string _spdIMin = string.Empty;//最小速度
-        /// <summary>
-        /// These backing fields and properties differ only in case or underscores from the
-        /// OFFPWMDuty group. The two groups are separate values and are never synced.
-        /// </summary>
         private string _spdIMax = string.Empty;//最大速度
         //闭环速度模式
         private string _spdRMin = string.Empty;//最小速度
         private string _spdRMax = string.Empty;//最大速度
         //开环PWM调速模式
+        /// <summary>
+        /// These backing fields and properties differ only in case or underscores from the
+        /// OFFPWMDuty group. The two groups are separate values and are never synced.
+        /// </summary>
         private string _offPWMDuty = string.Empty;
         private string _offPWMDutyHigh = string.Empty;
         private string _onPWMDuty = string.Empty;
